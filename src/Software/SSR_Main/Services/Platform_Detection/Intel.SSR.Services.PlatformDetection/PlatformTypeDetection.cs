@@ -127,7 +127,7 @@ namespace Intel.SSR.Services.PlatformDetection
 
                     IConfigManager configManager = ConfigManagerInterfaceControl.GetXmlInterface();
                     // Getting the platform type data
-                    platfomProperty = configManager.Load($"{pathToXmlConfig}\\{xmlFileName}.XML");
+                    platfomProperty = configManager.Load(Path.Combine(pathToXmlConfig, $"{xmlFileName}.XML"));
                     if (string.IsNullOrEmpty(platfomProperty.BoardName))
                         platfomProperty.BoardName = productName;
                     platfomProperty.XmlFileName = xmlFileName;
@@ -463,10 +463,10 @@ namespace Intel.SSR.Services.PlatformDetection
                     platformType = latestPlatform.LatestPlatform.ToString();
 
                     // Getting path to xml config
-                    string pathToXmlFile = $"{pathToXmlConfig}\\{platformType}.XML";
+                    string pathToXmlFile = Path.Combine(pathToXmlConfig, $"{platformType}.XML");
                     // If the latest detected platform xml file doesnt exists - switching to MiniPort80_smbus
                     if (!File.Exists(pathToXmlFile))
-                        pathToXmlFile = $"{pathToXmlConfig}\\{Platforms.MiniPort80_smbus}.XML";
+                        pathToXmlFile = Path.Combine(pathToXmlConfig, $"{Platforms.MiniPort80_smbus}.XML");
 
                     // Getting the platform type data
                     IConfigManager configManager = ConfigManagerInterfaceControl.GetXmlInterface();
