@@ -59,12 +59,12 @@ namespace Intel.SSR.Actions.Scan
         /// <summary>
         /// Returns the links of the CPU module that hold for the CPUID; a link with a cpuid attribute holds for that CPUID alone.
         /// </summary>
-        public static List<LinkTo> GetLinkTo(String cpuDevID, String budId)
+        public static List<LinkTo> GetLinkTo(String cpuDevID, String cpuId)
         {
             List<LinkTo> linkTo = new List<LinkTo>();
             foreach (XmlElement link in LoadRoot(PathToXmlDB)[cpuDevID].SelectNodes("LinkTo"))
             {
-                if (!link.HasAttribute("cpuid") || link.GetAttribute("cpuid") == budId)
+                if (!link.HasAttribute("cpuid") || link.GetAttribute("cpuid") == cpuId)
                     linkTo.Add(new LinkTo { DevID = link.GetAttribute("DevID") });
             }
             return linkTo;

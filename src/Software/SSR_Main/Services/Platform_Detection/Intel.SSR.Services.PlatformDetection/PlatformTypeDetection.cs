@@ -38,7 +38,7 @@ namespace Intel.SSR.Services.PlatformDetection
         private AutoResetEvent operationCompletedEvent = new AutoResetEvent(false);
         private String productName = null;
         private String xmlFileName = "";
-        private HostInterfaceType _actualHostInterfcae;
+        private HostInterfaceType _actualHostInterface;
         private String karkomStr = "Karkom";
 
         private String mDvpStr = "CNL_MiniDVP";// By default for miniDVP the project name is CNL_MiniDVP
@@ -65,7 +65,7 @@ namespace Intel.SSR.Services.PlatformDetection
             try
             {
                 pathToXmlDB = Path.Combine(Paths.CurrentDirectory, "ModulsDB.xml");
-                PlatformObject platfomProperty = null;
+                PlatformObject platformProperty = null;
                 // Getting a path to the latest detected platform type
                
                 String pathToLatestPlatformFile = Configurations.StaticPath;
@@ -73,10 +73,10 @@ namespace Intel.SSR.Services.PlatformDetection
                 if (File.Exists(pathToLatestPlatformFile) && forceDetection == false)
                 {
                     // Trying to read the latest detected platform data
-                    platfomProperty = ReadLatestConfig(pathToLatestPlatformFile);
+                    platformProperty = ReadLatestConfig(pathToLatestPlatformFile);
                 }
 
-                if (platfomProperty == null)
+                if (platformProperty == null)
                 {
                     if (deviceId != null && deviceId.ToLower().Contains("mdvp"))//if opened interface is maDpv
                     {
@@ -89,7 +89,7 @@ namespace Intel.SSR.Services.PlatformDetection
                         if (String.IsNullOrEmpty(productName))
                         {
                             DalAssembliesResolver.AssembliesResolver();
-		    	    _actualHostInterfcae = HInterfaceFactory.AutoProbeTypeDiscover();				
+                            _actualHostInterface = HInterfaceFactory.AutoProbeTypeDiscover();
                             // reset the operationCompleted to it's default state
                             operationCompletedEvent.Reset();
 
@@ -112,11 +112,11 @@ namespace Intel.SSR.Services.PlatformDetection
                 {
                     try
                     {
-                        var LatestPlatform = Configurations.LoadConfigurations();
-                        LatestPlatform.LatestPlatform = ConvertStringToPlatformType(xmlFileName);
-                        LatestPlatform.BoardName = productName;
-                        LatestPlatform.IsDefault = false;
-                        Configurations.SaveConfigurationsToFile(LatestPlatform);
+                        var latestPlatform = Configurations.LoadConfigurations();
+                        latestPlatform.LatestPlatform = ConvertStringToPlatformType(xmlFileName);
+                        latestPlatform.BoardName = productName;
+                        latestPlatform.IsDefault = false;
+                        Configurations.SaveConfigurationsToFile(latestPlatform);
 
                         // this file used by other GUIs
                         StreamWriter sw = new StreamWriter("LatestDetectedPlatformType.XML", false);
@@ -127,15 +127,15 @@ namespace Intel.SSR.Services.PlatformDetection
 
                     IConfigManager configManager = ConfigManagerInterfaceControl.GetXmlInterface();
                     // Getting the platform type data
-                    platfomProperty = configManager.Load(Path.Combine(pathToXmlConfig, $"{xmlFileName}.XML"));
-                    if (string.IsNullOrEmpty(platfomProperty.BoardName))
-                        platfomProperty.BoardName = productName;
-                    platfomProperty.XmlFileName = xmlFileName;
+                    platformProperty = configManager.Load(Path.Combine(pathToXmlConfig, $"{xmlFileName}.XML"));
+                    if (string.IsNullOrEmpty(platformProperty.BoardName))
+                        platformProperty.BoardName = productName;
+                    platformProperty.XmlFileName = xmlFileName;
                 }
-                if (platfomProperty == null && File.Exists(pathToLatestPlatformFile))
-                    platfomProperty = ReadLatestConfig(pathToLatestPlatformFile);
+                if (platformProperty == null && File.Exists(pathToLatestPlatformFile))
+                    platformProperty = ReadLatestConfig(pathToLatestPlatformFile);
 
-                return platfomProperty;
+                return platformProperty;
             }
             catch (Exception ex)
             {
@@ -198,12 +198,12 @@ namespace Intel.SSR.Services.PlatformDetection
             try
             {
                 IProbeCPUInterface probe = GetProbe();
-                string budId = GetCPUId(probe);
+                string cpuId = GetCPUId(probe);
                 string actualidcode = GetCPUIdCode(probe);
-                string cpuDevID = GetCPUDevId(actualidcode, budId);
+                string cpuDevID = GetCPUDevId(actualidcode, cpuId);
                 if (String.IsNullOrEmpty(cpuDevID)) return;
 
-                List<LinkTo> linkTo = ModulesDBMaster.GetLinkTo(cpuDevID, budId);
+                List<LinkTo> linkTo = ModulesDBMaster.GetLinkTo(cpuDevID, cpuId);
                 string[] linkToDevIDList = ModulesDBMaster.GetLinkToDevIDList(cpuDevID, linkTo);
 
                 string devId = StartSvCrbRecognizationProcess(linkToDevIDList);
@@ -222,22 +222,22 @@ namespace Intel.SSR.Services.PlatformDetection
         private String StartSvCrbRecognizationProcess(String[] linkToDevID)
         {
             IHostInterface hostInterface = null;
-            SvCrbDetection _svCrbDetection = null;
+            SvCrbDetection svCrbDetection = null;
 
-            hostInterface = HInterfaceFactory.OpenInterface(_actualHostInterfcae);
-            _svCrbDetection = new SvCrbDetection(hostInterface, new stlibs.stlibs());
+            hostInterface = HInterfaceFactory.OpenInterface(_actualHostInterface);
+            svCrbDetection = new SvCrbDetection(hostInterface, new stlibs.stlibs());
 
-            return _svCrbDetection.DetectBoard(linkToDevID);
+            return svCrbDetection.DetectBoard(linkToDevID);
         }
 
         private IProbeCPUInterface GetProbe()
         {
             IProbeCPUInterface probe = null;
-            if (_actualHostInterfcae == HostInterfaceType.ThumbKing)
+            if (_actualHostInterface == HostInterfaceType.ThumbKing)
             {
                 probe = ProbeCPUInterfaceControl.GetIpcProbe();
             }
-            else if (_actualHostInterfcae == HostInterfaceType.XDP)
+            else if (_actualHostInterface == HostInterfaceType.XDP)
             {
                 probe = ProbeCPUInterfaceControl.GetItpProbe();
             }
@@ -250,19 +250,19 @@ namespace Intel.SSR.Services.PlatformDetection
 
         private string GetCPUId(IProbeCPUInterface probe)
         {
-            String budId = String.Empty;
+            String cpuId = String.Empty;
             if (probe != null)
             {
-                budId = probe.ReadCPUID(1, uint.MaxValue).ToString("X");
+                cpuId = probe.ReadCPUID(1, uint.MaxValue).ToString("X");
             }
-            return budId;
+            return cpuId;
         }
 
         private string GetCPUIdCode(IProbeCPUInterface probe)
         {
             String actualidcode = String.Empty;
             String idCode = String.Empty;
-            if (_actualHostInterfcae == HostInterfaceType.OSInfo)
+            if (_actualHostInterface == HostInterfaceType.OSInfo)
             {
                 return String.Empty;
             }
@@ -415,10 +415,10 @@ namespace Intel.SSR.Services.PlatformDetection
                 IEEpromI2c eepromI2C = Intel.SSR.Hardware.EEproms.Factory<IEEpromI2c>.Create<I2CPriOneByteOffset>(address, i2cInterface);
                 IFruEEprom fruEeprom = Intel.SSR.Hardware.Fru.Factory<IFruEEprom>.Create<FruEEpromI2c>(eepromI2C);
                 content = fruEeprom.ReadRawFruContent();
-                FruFile fru2 = new FruFile();
-                fru2.Load(content);
+                FruFile fru = new FruFile();
+                fru.Load(content);
 
-                productName = fru2.GetBoardInfoAreaBoardProductName().Sstring;
+                productName = fru.GetBoardInfoAreaBoardProductName().Sstring;
             }
             catch
             {
